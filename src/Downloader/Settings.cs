@@ -10,9 +10,9 @@ namespace Downloader
 
         public static FileInfo ConfigFile()
         {
-            // The config file sits next to the executable as "<assembly path>.config", the same
-            // file as the standard app config.
-            return new FileInfo(Assembly.GetExecutingAssembly().Location + ".config");
+            // The settings file sits next to the executable as "<assembly path>.settings.xml", apart
+            // from the standard app config, which has another root element.
+            return new FileInfo(Assembly.GetExecutingAssembly().Location + ".settings.xml");
         }
 
         internal static XmlSerializer Ser()
