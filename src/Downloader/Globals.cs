@@ -90,6 +90,34 @@ namespace Downloader
         }
 
         /// <summary>
+        /// Sets the proxy of the proxy file on a request: WebRequestGet and the installer download
+        /// both go through it.
+        /// </summary>
+        internal static void UseProxy(WebRequest request)
+        {
+            // A proxy is used only when the settings object exists, has an address and has
+            // use_proxy set. Otherwise the request keeps the system default proxy.
+            if (ProxyDetailsObj != null && !String.IsNullOrEmpty(ProxyDetailsObj.proxy_address) && ProxyDetailsObj.use_proxy)
+            {
+                Downloader.Debug.DebugMessage((short)Debug.debug_warning, "using proxy server : " + ProxyDetailsObj.proxy_address);
+                // The second argument false means local addresses are also sent through the
+                // proxy.
+                request.Proxy = new WebProxy(ProxyDetailsObj.proxy_address, false);
+                // When authentication is required but the username or password is empty, this
+                // falls through to the default Windows credentials.
+                if (ProxyDetailsObj.proxy_needs_authentication && !String.IsNullOrEmpty(ProxyDetailsObj.ProxyUsername) && !String.IsNullOrEmpty(ProxyDetailsObj.ProxyPassword))
+                {
+                    request.Proxy.Credentials = new NetworkCredential(ProxyDetailsObj.ProxyUsername, ProxyDetailsObj.ProxyPassword);
+                }
+                else
+                {
+                    request.Proxy.Credentials = System.Net.CredentialCache.DefaultCredentials;
+                    Downloader.Debug.DebugMessage((short)Debug.debug_warning, "using default proxy credentials");
+                }
+            }
+        }
+
+        /// <summary>
         /// Returns the body as UTF-8 text on 200, the literal "Created" on 201, and throws on every
         /// other status. Every failure is logged at info level and then rethrown unchanged.
         /// </summary>
@@ -107,26 +135,7 @@ namespace Downloader
                 request.Method = "GET";
                 request.KeepAlive = true;
 
-                // A proxy is used only when the settings object exists, has an address and has
-                // use_proxy set. Otherwise the request keeps the system default proxy.
-                if (ProxyDetailsObj != null && !String.IsNullOrEmpty(ProxyDetailsObj.proxy_address) && ProxyDetailsObj.use_proxy)
-                {
-                    Downloader.Debug.DebugMessage((short)Debug.debug_warning, "using proxy server : " + ProxyDetailsObj.proxy_address);
-                    // The second argument false means local addresses are also sent through the
-                    // proxy.
-                    request.Proxy = new WebProxy(ProxyDetailsObj.proxy_address, false);
-                    // When authentication is required but the username or password is empty, this
-                    // falls through to the default Windows credentials.
-                    if (ProxyDetailsObj.proxy_needs_authentication && !String.IsNullOrEmpty(ProxyDetailsObj.ProxyUsername) && !String.IsNullOrEmpty(ProxyDetailsObj.ProxyPassword))
-                    {
-                        request.Proxy.Credentials = new NetworkCredential(ProxyDetailsObj.ProxyUsername, ProxyDetailsObj.ProxyPassword);
-                    }
-                    else
-                    {
-                        request.Proxy.Credentials = System.Net.CredentialCache.DefaultCredentials;
-                        Downloader.Debug.DebugMessage((short)Debug.debug_warning, "using default proxy credentials");
-                    }
-                }
+                UseProxy(request);
 
                 // GetResponse throws a WebException for 4xx and 5xx answers, so the NotFound case
                 // and the default case are reached only if the framework returns such a status
@@ -166,6 +175,11 @@ namespace Downloader
                 }
                 Downloader.Debug.DebugMessage((short)Debug.debug_info, "Error in WebRequestGet: " + errordesc);
                 throw;
+            }
+            finally
+            {
+                // The open response holds one of the few connections allowed to the server.
+                if (response != null) response.Close();
             }
         }
 
