@@ -10,8 +10,21 @@ using Environment = Downloader.Environment;
 
 namespace Tests
 {
-    public class GlobalsTests : TraceTest
+    /// <summary>
+    /// WebRequestGet writes to the trace, so it is open for each test.
+    /// </summary>
+    public class GlobalsTests : IDisposable
     {
+        public GlobalsTests()
+        {
+            Downloader.Debug.InitialiseTrace();
+        }
+
+        public void Dispose()
+        {
+            Downloader.Debug.DisposeDebug();
+        }
+
         [Fact]
         public void WebRequestGetGoesThroughTheProxyOfTheProxyFile()
         {

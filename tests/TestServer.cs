@@ -65,20 +65,4 @@ namespace Tests
             listener.Stop();
         }
     }
-
-    /// <summary>
-    /// For tests of code that writes to the trace: the trace is open for the test's duration.
-    /// </summary>
-    public abstract class TraceTest : IDisposable
-    {
-        protected TraceTest()
-        {
-            Downloader.Debug.InitialiseTrace();
-        }
-
-        public void Dispose()
-        {
-            Downloader.Debug.DisposeDebug();
-        }
-    }
 }
