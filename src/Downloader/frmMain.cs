@@ -60,9 +60,10 @@ namespace Downloader
         private string Download(string url)
         {
             var uri = new Uri(url);
-            var file = string.Concat(Globals.DownloadLocation, @"\", Path.GetFileName(uri.LocalPath));
+            var fileName = Path.GetFileName(uri.LocalPath);
+            var file = string.Concat(Globals.DownloadLocation, @"\", fileName);
             DebugMessage(debug_warning, "Downloading " + url + " to " + file);
-            SetStatus("Downloading " + Path.GetFileName(uri.LocalPath) + "...");
+            SetStatus("Downloading " + fileName + "...");
 
             var request = WebRequest.Create(uri);
             Globals.UseProxy(request);
