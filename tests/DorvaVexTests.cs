@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using DorvaVex;
 using Microsoft.Win32;
 using Xunit;
@@ -44,6 +45,10 @@ namespace Tests
         public void RunGivesTheProcessOfARealProgramAndNullForAMissingOne()
         {
             Assert.NotNull(ExternalProcess.Run("/bin/echo", "hello"));
+            // More output than a pipe holds, on both streams, while Run waits for the exit.
+            var flood = Task.Run(() => ExternalProcess.Run("/bin/sh", "-c \"head -c 100000 /dev/zero; head -c 100000 /dev/zero >&2\""));
+            Assert.True(flood.Wait(30000));
+            Assert.NotNull(flood.Result);
             Assert.Null(ExternalProcess.Run("/no/such/program", ""));
         }
     }

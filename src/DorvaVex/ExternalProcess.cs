@@ -36,12 +36,14 @@ namespace DorvaVex
 
                 if (fireAndForget)
                 {
-                    // Waiting before reading the redirected streams can hang if the child fills a
-                    // pipe buffer.
+                    // Both redirected streams are read while the child runs, so a child that fills
+                    // a pipe buffer can't hang the wait.
+                    var outputText = proc.StandardOutput.ReadToEndAsync();
+                    var errorText = proc.StandardError.ReadToEndAsync();
                     proc.WaitForExit();
 
                     var output = proc.StandardOutput;
-                    var bytes = output.CurrentEncoding.GetBytes(output.ReadToEnd());
+                    var bytes = output.CurrentEncoding.GetBytes(outputText.Result);
 
                     if (bytes.Count() > 0)
                     {
@@ -49,7 +51,7 @@ namespace DorvaVex
                     }
 
                     var error = proc.StandardError;
-                    bytes = error.CurrentEncoding.GetBytes(error.ReadToEnd());
+                    bytes = error.CurrentEncoding.GetBytes(errorText.Result);
 
                     if (bytes.Count() > 0)
                     {
