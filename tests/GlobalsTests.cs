@@ -59,6 +59,8 @@ namespace Tests
                 try
                 {
                     Assert.Equal("1.10.0.0", Environment.Current.NewestOnlineVersion.name);
+                    // Saving the settings keeps the program's standard app config as it was.
+                    Assert.Contains("<configuration>", File.ReadAllText(typeof(Settings).Assembly.Location + ".config"));
 
                     DorvaVex.Environment.Current = new EnvironmentMock { InstalledVersions_ = new[] { new Installation(new Version("1.2.0.0")), new Installation(new Version("1.10.0.0")) } };
                     Assert.True(Globals.AreWeUpToDate());
