@@ -64,8 +64,8 @@ namespace DorvaVex
                 instanceKey = instanceKey.OpenSubKey(@"InprocServer32");
                 if (instanceKey == null) return null;
 
-                // CodeBase holds a file URI, and LocalPath turns it into a normal path. A missing
-                // value becomes an empty string, which makes the Uri constructor throw.
+                // CodeBase holds a file URI, and LocalPath turns it into a normal path.
+                if (instanceKey.GetValue("CodeBase") == null) return null;
                 var uri = new Uri(Convert.ToString(instanceKey.GetValue("CodeBase")));
                 var fileInfo = new FileInfo(uri.LocalPath);
                 if (fileInfo.Exists) return fileInfo.Directory;

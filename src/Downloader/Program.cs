@@ -83,6 +83,10 @@ namespace Downloader
             {
                 return false;
             }
+            finally
+            {
+                webClient.Dispose();
+            }
         }
     }
 }
