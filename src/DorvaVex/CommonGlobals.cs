@@ -182,7 +182,7 @@ namespace DorvaVex
         {
             get
             {
-                return ProductVersion.Remove((ProductVersion.Length - 2));
+                return ProductVersion.Remove(ProductVersion.Length - 2);
             }
         }
         #endregion

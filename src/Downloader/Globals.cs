@@ -99,7 +99,7 @@ namespace Downloader
             // use_proxy set. Otherwise the request keeps the system default proxy.
             if (ProxyDetailsObj != null && !String.IsNullOrEmpty(ProxyDetailsObj.proxy_address) && ProxyDetailsObj.use_proxy)
             {
-                Downloader.Debug.DebugMessage((short)Debug.debug_warning, "using proxy server : " + ProxyDetailsObj.proxy_address);
+                Downloader.Debug.DebugMessage(Debug.debug_warning, "using proxy server : " + ProxyDetailsObj.proxy_address);
                 // The second argument false means local addresses are also sent through the
                 // proxy.
                 request.Proxy = new WebProxy(ProxyDetailsObj.proxy_address, false);
@@ -112,7 +112,7 @@ namespace Downloader
                 else
                 {
                     request.Proxy.Credentials = System.Net.CredentialCache.DefaultCredentials;
-                    Downloader.Debug.DebugMessage((short)Debug.debug_warning, "using default proxy credentials");
+                    Downloader.Debug.DebugMessage(Debug.debug_warning, "using default proxy credentials");
                 }
             }
         }
@@ -130,7 +130,7 @@ namespace Downloader
                 request.ContentType = "application/json";
 
                 var uri = new Uri(completeurl);
-                Downloader.Debug.DebugMessage((short)Debug.debug_warning, "URL: " + uri.ToString());
+                Downloader.Debug.DebugMessage(Debug.debug_warning, "URL: " + uri.ToString());
 
                 request.Method = "GET";
                 request.KeepAlive = true;
@@ -173,7 +173,7 @@ namespace Downloader
                 {
                     errordesc += " " + System.Environment.NewLine + ex.InnerException.Message;
                 }
-                Downloader.Debug.DebugMessage((short)Debug.debug_info, "Error in WebRequestGet: " + errordesc);
+                Downloader.Debug.DebugMessage(Debug.debug_info, "Error in WebRequestGet: " + errordesc);
                 throw;
             }
             finally
