@@ -59,7 +59,7 @@ namespace DorvaVex
                 if (clsidKey == null) return null;
 
                 var instanceKey = clsidKey.OpenSubKey(OurProgId);
-                if (instanceKey == null && instanceKey == null) return null;
+                if (instanceKey == null) return null;
 
                 instanceKey = instanceKey.OpenSubKey(@"InprocServer32");
                 if (instanceKey == null) return null;
