@@ -61,10 +61,7 @@ namespace DorvaVex
                 String[] logFilePathArr = Directory.GetFiles(myCurrentTracePath);
                 Array.Sort(logFilePathArr);
 
-                short logLevel = Debug.debug_warning;
-                var filesNr = logFilePathArr.Length;
-
-                DebugMessage(logLevel, filesNr + " Log files found");
+                DebugMessage(Debug.debug_warning, logFilePathArr.Length + " Log files found");
 
                 foreach (var filepath in logFilePathArr)
                 {
@@ -72,14 +69,14 @@ namespace DorvaVex
 
                     // When a name has no parentheses, IndexOf gives -1, so start is 0 and the
                     // length is negative. Substring then throws and the file is skipped.
-                    int length = filename.IndexOf("(") + 1,
-                        numChars = filename.IndexOf(")") - length;
+                    int start = filename.IndexOf("(") + 1,
+                        numChars = filename.IndexOf(")") - start;
 
                     string dateString;
 
                     try
                     {
-                        dateString = filename.Substring(length, numChars);
+                        dateString = filename.Substring(start, numChars);
                     }
                     catch (Exception)
                     {
