@@ -9,11 +9,11 @@ namespace DorvaVex
     public static class ExternalProcess
     {
         /// <summary>
-        /// With fireAndForget true the call waits for the process to exit, logs its output and
+        /// With waitForExit true the call waits for the process to exit, logs its output and
         /// closes it. Otherwise it returns the running process with output still redirected. It
         /// returns null when starting the process fails.
         /// </summary>
-        public static Process Run(string file, string args, bool fireAndForget = true)
+        public static Process Run(string file, string args, bool waitForExit = true)
         {
             var log = Log4NetUtil.GetLogger(MethodBase.GetCurrentMethod());
             log.Info($"file: {file}");
@@ -34,7 +34,7 @@ namespace DorvaVex
 
                 proc.Start();
 
-                if (fireAndForget)
+                if (waitForExit)
                 {
                     // Both redirected streams are read while the child runs, so a child that fills
                     // a pipe buffer can't hang the wait.
