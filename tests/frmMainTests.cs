@@ -32,7 +32,7 @@ namespace Tests
                 server.Answers["/2.1.0.0.msi"] = installer;
                 new Settings { ServerUrl = server.Url }.Save();
                 DorvaVex.Environment.Current = new EnvironmentMock { InstalledVersions_ = new[] { new Installation(new Version(installedVersion)) } };
-                typeof(Program).GetProperty("_silentMode").SetValue(null, true);
+                typeof(Program).GetProperty("SilentMode").SetValue(null, true);
                 try
                 {
                     Application.Run(new frmMain());

@@ -15,7 +15,7 @@ namespace Downloader
         /// Set only when "/silent" appears on the command line. The text of the usage message
         /// describes it as skipping the question about checking for newer versions.
         /// </summary>
-        public static bool _silentMode { get; private set; }
+        public static bool SilentMode { get; private set; }
         
         /// <summary>
         /// The main entry point for the application.
@@ -31,7 +31,7 @@ namespace Downloader
                     {
                         // The comparison ignores case. Any other argument aborts startup, and its
                         // message is shown through DebugMessage as an error box.
-                        if ("/silent".Equals(arg, StringComparison.OrdinalIgnoreCase)) _silentMode = true;
+                        if ("/silent".Equals(arg, StringComparison.OrdinalIgnoreCase)) SilentMode = true;
                         else
                         {
                             var sb = new StringBuilder();

@@ -24,7 +24,7 @@ namespace Downloader
             {
                 Globals.LoadProxyObj();
 
-                if (!Program._silentMode && MessageBox.Show("Check for a newer version now?", Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+                if (!Program.SilentMode && MessageBox.Show("Check for a newer version now?", Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
                 {
                     return;
                 }
@@ -33,7 +33,7 @@ namespace Downloader
                 if (Globals.AreWeUpToDate())
                 {
                     SetStatus("The newest version is already installed.");
-                    if (!Program._silentMode) MessageBox.Show(lblStatus.Text, Text);
+                    if (!Program.SilentMode) MessageBox.Show(lblStatus.Text, Text);
                     return;
                 }
 
