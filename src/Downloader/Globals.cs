@@ -142,15 +142,11 @@ namespace Downloader
                 // without throwing.
                 response = (HttpWebResponse)request.GetResponse();
 
-                var status = response.StatusCode;
-
-                switch (status)
+                switch (response.StatusCode)
                 {
                     case HttpStatusCode.OK:
                         {
-                            System.IO.Stream theStream = response.GetResponseStream();
-                            System.Text.Encoding encode = System.Text.Encoding.UTF8;
-                            StreamReader sr = new StreamReader(theStream, encode);
+                            StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
                             return sr.ReadToEnd();
                         }
                     // HttpWebRequest follows redirects by default, so a 301 or 302 shows up here
