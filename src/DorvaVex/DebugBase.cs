@@ -41,7 +41,6 @@ namespace DorvaVex
 
             // Runs after the listener is attached, so cleanup messages are written to the new log.
             ClearOldDebugFiles();
-            return;
         }
 
         protected static void ErrorBoxForInitialise(Exception ex)
