@@ -65,8 +65,9 @@ namespace DorvaVex
                 if (instanceKey == null) return null;
 
                 // CodeBase holds a file URI, and LocalPath turns it into a normal path.
-                if (instanceKey.GetValue("CodeBase") == null) return null;
-                var uri = new Uri(Convert.ToString(instanceKey.GetValue("CodeBase")));
+                var codeBase = instanceKey.GetValue("CodeBase");
+                if (codeBase == null) return null;
+                var uri = new Uri(Convert.ToString(codeBase));
                 var fileInfo = new FileInfo(uri.LocalPath);
                 if (fileInfo.Exists) return fileInfo.Directory;
 
